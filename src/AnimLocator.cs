@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class AnimLocator : MonoBehaviour
+{
+	public string animation;
+	public bool randomTime = true;
+	
+	Girl _character;
+	
+	/// <summary>
+	/// Looks up the girl by this object's name once and caches her. A null result is looked up
+	/// again on the next access.
+	/// </summary>
+	public Girl character
+	{
+		get
+		{
+			Girl c;
+			
+			if(_character)
+				c = _character;
+			else 
+				c = _character = GamesMaker.Instance.GetGirl(gameObject.name);
+			
+			return c;
+		}
+	}
+}

@@ -1,0 +1,7 @@
+public interface ILocalisationProvider
+{
+    string GetString(string path);
+    string GetStringOrEmpty(string path);
+    string GetStringDescription(string path);
+    TorroNor.Neuron GetMetadata(string path, string data);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// Callback with no arguments, invoked once an animation has finished.
+/// </summary>
+public delegate void OnAnimationComplete();
