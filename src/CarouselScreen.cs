@@ -227,6 +227,13 @@ public class CarouselScreen : MonoBehaviour
             GameState.Instance.refPrefab = carousel.selectedItem;
         }
 
+        // the main carousel shows the free build areas for the chosen type, to pick one from
+        if (carousel.isMainMenu)
+        {
+            GamesMaker.Instance.EnableBuildAreasWithItemType(carousel.selectedItem);
+            GamesMaker.Instance.enabledBuildAreasVisible = true;
+        }
+
         Close(closeDelay);
         
         // track whether the selected girl's special item has been built

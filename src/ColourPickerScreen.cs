@@ -93,6 +93,14 @@ public class ColourPickerScreen : MonoBehaviour
     
     public void NextPressed()
 	{
+        // the third stage finishes the build
+        if (GameState.Instance.mode == GameState.Mode.Stage3)
+        {
+            GameState.Instance.buildCount++;
+            GamesMaker.Instance.selectedBuildArea.available = false;
+            GamesMaker.Instance.hasPlacedDiving |= GameState.Instance.refPrefab.tag == "ItemDiving";
+            PlacementScreen.Instance.ActivateItemEndPoses();
+        }
         Screens.Instance.FollowLink(GameState.Instance.buildPhaseCompleteScreen);
 	}
 

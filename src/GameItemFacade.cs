@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using TorroNor;
 
-public delegate void OnAnimationComplete();
 
 /// <summary>
 /// Routes animation and SendMessage requests to registered game items by name.

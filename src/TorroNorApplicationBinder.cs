@@ -4,6 +4,11 @@ using DtUplink;
 
 public class TorroNorApplicationBinder : MonoBehaviour 
 {
+	private void Awake()
+	{
+		BindApplicationNeurons();
+	}
+
 	/// <summary>
 	/// Registers the shared node types first, then the application's own.
 	/// </summary>
