@@ -148,7 +148,7 @@ namespace LUFAPI.net.stateservice
 		}
 	}
 
-	/// <summary>Reads the saved state as the value "save"; none when nothing was saved.</summary>
+	/// <summary>Reads the saved state as the value "save": every user's state starts empty.</summary>
 	public class GetState : AStateServiceRequest
 	{
 		public GetState(int slot, int version) { }
@@ -159,8 +159,7 @@ namespace LUFAPI.net.stateservice
 			string state;
 			if (!cache.TryGetValue(file, out state) && File.Exists(file))
 				cache[file] = state = File.ReadAllText(file);
-			if (state != null) data.values["save"] = state;
-			data.ResponseText = state ?? string.Empty;
+			data.values["save"] = data.ResponseText = state ?? string.Empty;
 		}
 	}
 
