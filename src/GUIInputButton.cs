@@ -199,7 +199,7 @@ public class GUIInputButton : NeuronEx {
 
 	void ProcessInput( Rect? bounds ) {
 
-		_interaction = ProcessMouse( bounds );
+		_interaction = Input.touches.Length > 0 || _fingerId != -1 ? ProcessTouches( bounds ) : ProcessMouse( bounds );
 
 		// Ownership is given up on any frame where this button reports nothing, so a quiet owner
 		// never blocks other buttons outside gameplay.

@@ -32,6 +32,7 @@ public static class Play
 	public static void Quiet()
 	{
 		Engine.Reset();
+		typeof(GUIInputButton).GetField("_currentButtonPath", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, string.Empty);
 		Log = new StringWriter();
 		Console.SetOut(Log);
 	}
