@@ -105,6 +105,7 @@ public class ApparelItem : Neuron {
 			if ( this.mesh != null && !(getName().StartsWith("face")) )
 			{	
 				meshMaterialReference = string.Format("{0}/mat{1}{2}",bodyPartLocation,bodyPart,MaterialID);
+				materialLocation = meshMaterialReference;
 				Neuron material = avataritems.apparel.tryGetNeuron(meshMaterialReference);
 			
 				if (material != null) {

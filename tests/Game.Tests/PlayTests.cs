@@ -58,6 +58,7 @@ public class PlayTests
 	{
 		Play.Boot();
 		Play.ToMainMenu();
+		Assert.Contains("Metric: ExitLogin {}", Play.Log.ToString());
 		Play.Do("click playButton", "click Left");
 		Assert.Equal("Stephanie", Play.Gui("PartyInviteScreen/txtName").guiText);
 		Play.Do("click Right", "click Right");
