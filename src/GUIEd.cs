@@ -74,7 +74,6 @@ public class GUIEd_Object : MonoBehaviour
 	public bool takesInput;
 	/// <summary>Synapse children of the input button, as XML (onPress, onRelease, onOver, onLeave, onHeld).</summary>
 	public string synapses = string.Empty;
-	public Texture2D startTexture;
 
 	public GUIEd_Object onPressState, onReleaseState, onHeldState, onOverState, onLeaveState;
 	public GUISignals onPressSignals, onReleaseSignals, onHeldSignals, onOverSignals, onLeaveSignals;
@@ -149,8 +148,6 @@ public class GUIEd_Object : MonoBehaviour
 		(parent ?? Facades<GUILayoutFacade>.Instance).add(_guiObject);
 		if (takesInput)
 			((GUIInputButton)_guiObject.add("<GUIInputButton name=\"input\">" + synapses + "</GUIInputButton>")).SetEditorObject(this);
-		if (startTexture != null)
-			texture = startTexture;
 		_guiObject.active = true;
 		_guiObject.initialised = true;
 	}

@@ -116,7 +116,6 @@ public class GUIEd_TextStyle : MonoBehaviour
 public class FontPack
 {
 	public string name;
-	public TextAsset map;
 }
 
 /// <summary>

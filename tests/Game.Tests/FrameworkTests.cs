@@ -128,7 +128,7 @@ public class FrameworkTests
 		Assert.Same(player, Facades<PlayerDataFacade>.Instance);
 		player.onMessage(Neuron.generate("<toggleMusic/>"), null);
 		Assert.False(player.MusicOn);
-		Assert.False(PlayerPrefs.HasKey("ninjago2012Save"));
+		Assert.Equal(string.Empty, SaveDataFacade.GetLocalSaveData());
 		player.onMessage(Neuron.generate("<toggleSfx/>"), null);
 		Assert.False(player.SfxOn);
 		Assert.Contains("sfx=\"False\"", SaveDataFacade.GetLocalSaveData());
