@@ -38,7 +38,7 @@ public class FlowFacade : Neuron
 		string from = CurrentLocation;
 		CurrentLocation = found.Text;
 		Debug.Log("Flow: " + from + " -> " + CurrentLocation + " by '" + link + "'");
-		Neuron change = Neuron.generate("<locationChange/>");
+		Neuron change = message("locationChange");
 		change.setValue("from", from);
 		change.setValue("to", CurrentLocation);
 		foreach (Neuron target in _targets.ToArray())

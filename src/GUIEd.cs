@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Security;
 using UnityEngine;
 using TorroNor;
@@ -328,7 +329,7 @@ public class GUIObject : Neuron, IGUIObject
 		}
 		if (!children)
 			return;
-		System.Collections.Generic.List<Neuron> nodes = new System.Collections.Generic.List<Neuron>();
+		List<Neuron> nodes = new List<Neuron>();
 		getChildren(nodes);
 		foreach (Neuron node in nodes)
 			if (node is GUIObject)
@@ -343,7 +344,7 @@ public class GUIObject : Neuron, IGUIObject
 	/// <summary>The first GUI object of that name below the root, or below the layout facade.</summary>
 	public static GUIObject Find(string name, Neuron root)
 	{
-		System.Collections.Generic.List<Neuron> nodes = new System.Collections.Generic.List<Neuron>();
+		List<Neuron> nodes = new List<Neuron>();
 		(root ?? Facades<GUILayoutFacade>.Instance).getAll(nodes);
 		return (GUIObject)nodes.Find(n => n is GUIObject && n.getName() == name);
 	}
