@@ -104,6 +104,9 @@ public static class Scene
 				Carousel(makerObject.transform, "Carousel" + type + "Stage" + stage, (CarouselScreenParameters.eCarouselType)(stage + 1), designs, next, false);
 			}
 		}
+		typePrefabs.Add(Prefab("Bonus", "ItemBonus"));
+		List<GameObject> bonusDesigns = new List<string>(Designs).ConvertAll(design => Prefab("Bonus_" + design, "ItemBonus"));
+		Carousel(makerObject.transform, "CarouselBonus", CarouselScreenParameters.eCarouselType.Bonus, bonusDesigns, "Host Party Question Screen", false);
 		Carousel(makerObject.transform, "CarouselMainMenu", CarouselScreenParameters.eCarouselType.Main, typePrefabs, "Build Area Screen", true);
 	}
 
@@ -151,10 +154,10 @@ public static class Scene
 		parameters.link = link;
 	}
 
-	/// <summary>Two areas for bars and jacuzzis, one for a diving board.</summary>
+	/// <summary>Two areas for bars and jacuzzis, one for a diving board, one for a bonus item.</summary>
 	static void BuildAreas()
 	{
-		string[] areas = { "Bar", "Bar", "Diving", "Jacuzzi", "Jacuzzi" };
+		string[] areas = { "Bar", "Bar", "Diving", "Jacuzzi", "Jacuzzi", "Bonus" };
 		for (int i = 0; i < areas.Length; i++)
 		{
 			GameObject area = Object(areas[i] + " Area " + (i + 1), null, "BuildArea");
@@ -218,6 +221,7 @@ public static class Scene
 		foreach (string type in Types)
 			for (int stage = 1; stage <= 3; stage++)
 				Launcher("CarouselScreen" + type + "Stage" + stage, "Carousel" + type + "Stage" + stage);
+		Launcher("CarouselScreenBonus", "CarouselBonus");
 
 		CarouselScreen carousel = Screen<CarouselScreen>("CarouselScreen");
 		Wire(carousel);
@@ -363,7 +367,10 @@ public static class Scene
 		GameObject go = new GameObject(name);
 		go.tag = tag;
 		if (parent != null)
+		{
 			go.transform.parent = parent;
+			go.transform.localPosition = Vector3.zero;
+		}
 		return go;
 	}
 

@@ -142,9 +142,35 @@ public class PlayTests
 		Assert.True(clone.position.y - GameState.Instance.itemPosition.y < resting - 1);
 		Play.Do("wait 0.8", "release");
 		Assert.Equal(GameState.Instance.itemPosition, clone.position);
+		Vector3 area = GameObject.Find("Bar Area 1").transform.position;
+		Assert.Equal(new Vector2(area.x, area.z), new Vector2(clone.position.x, clone.position.z));
 		Assert.Contains("Sound: LEGO_Clicks", Play.Since(ref mark));
 		Assert.True(GameObject.Find("GamesMaker/Particles/Piece_Together_Particles").particleSystem.isPlaying);
 		Assert.Equal("ColourPickerScreen", Play.Location);
+	}
+
+	[Fact]
+	public void BonusBuild_DropsADesignOnItsAreaWithoutTheBars()
+	{
+		Play.Boot();
+		Play.ToMainCarousel();
+		Play.Do("click leftCarousel", "click selectButton", "wait 2", "click Bonus Area 6/Hotspot/Hotspot");
+		Assert.Equal(GameState.Mode.Bonus, GameState.Instance.mode);
+		Assert.Equal("CarouselScreen", Play.Location);
+		Assert.False(CarouselScreen.Instance.transform.Find("iconTaskBar").gameObject.activeSelf);
+		GameObject hotspotContainer = GameState.Instance.container;
+		Play.PlaceSelected();
+		Transform clone = PlacementScreen.Instance.itemClone;
+		Assert.Equal("Bonus_A(Clone)", clone.name);
+		Vector3 area = GameObject.Find("Bonus Area 6").transform.position;
+		Assert.Equal(new Vector2(area.x, area.z), new Vector2(clone.position.x, clone.position.z));
+		Assert.NotSame(hotspotContainer, clone.parent.gameObject);
+		Assert.Same(GameState.Instance.builtItems[(int)GameState.Mode.FreePlay], clone.gameObject);
+		Assert.False(PlacementScreen.Instance.tickBar.gameObject.activeSelf);
+		Assert.Equal("ColourPickerScreen", Play.Location);
+		Assert.False(ColourPickerScreen.Instance.transform.Find("iconTaskBar").gameObject.activeSelf);
+		Play.Do("click Next");
+		Assert.Equal("HostPartyQuestionScreen", Play.Location);
 	}
 
 	[Fact]

@@ -176,12 +176,12 @@ public class SceneHelperTests
 		Play.Do("wait 2");
 		Assert.InRange(shown.y - carousel.transform.position.y, 34.8f, 35.1f);
 		carousel.selectedIndex = -1;
-		Assert.Equal(2, carousel.selectedIndex);
+		Assert.Equal(3, carousel.selectedIndex);
 		Play.Do("wait 1");
-		Assert.Equal(240, carousel.transform.Find("wheel").localEulerAngles.y, 0);
-		Assert.Equal("Jacuzzi", carousel.selectedItem.name);
+		Assert.Equal(270, carousel.transform.Find("wheel").localEulerAngles.y, 0);
+		Assert.Equal("Bonus", carousel.selectedItem.name);
 		Transform clone = carousel.GetCloneOfSelectedItem();
-		Assert.Equal("Jacuzzi(Clone)", clone.name);
+		Assert.Equal("Bonus(Clone)", clone.name);
 		carousel.Hide();
 		Play.Do("wait 3");
 		Assert.False(carousel.gameObject.activeSelf);
