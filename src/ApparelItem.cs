@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using TorroNor;
+using System.Globalization;
 
 public class ApparelItem : Neuron {
 		
@@ -169,7 +170,7 @@ public class ApparelItem : Neuron {
 		// IsO is written from IsLocked, and load does not read it back.
 		parts += "<IsO>" + IsLocked + "</IsO>";
 		// Alpha is written, but load always restores it as 1.
-		parts += "<c>" +Color.r+ "," +Color.g+ "," +Color.b+ "," +Color.a+ "</c>";
+		parts += string.Format(CultureInfo.InvariantCulture, "<c>{0},{1},{2},{3}</c>", Color.r, Color.g, Color.b, Color.a);
 		parts += "<l>" + location + "</l>";
 		// The location prefix is removed so the stored paths stay relative.
 		parts += "<ml>" + meshLocation.Replace(location,string.Empty) + "</ml>";
@@ -203,7 +204,7 @@ public class ApparelItem : Neuron {
 		
 		// Expects at least three comma-separated numbers, or indexing or float.Parse throws.
 		string[] c = data.getText("c").Split(new char[] {','});
-		Color = new Color(float.Parse(c[0]),float.Parse(c[1]),float.Parse(c[2]),1f);
+		Color = new Color(float.Parse(c[0], CultureInfo.InvariantCulture),float.Parse(c[1], CultureInfo.InvariantCulture),float.Parse(c[2], CultureInfo.InvariantCulture),1f);
 		
 		this.location = data.getText("l");
 		string mat = data.getText("matl");

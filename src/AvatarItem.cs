@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using TorroNor;
 using System.Text.RegularExpressions;
+using System.Globalization;
 
 public class AvatarItem : Neuron {
 	
@@ -70,7 +71,7 @@ public class AvatarItem : Neuron {
 		// Initialise each apparel item
 		foreach( ApparelItem apparel in apparelItems )
 		{
-			apparel.Initialise( girl );
+			if ( apparel != null ) apparel.Initialise( girl );
 		}
 
 
@@ -156,7 +157,7 @@ public class AvatarItem : Neuron {
 	/// </summary>
 	public void updateItemLists(){
 		// The order here is the order updatePartsWithItems reads back, with Face at index 4. Null
-		// items are still added.
+		// items are still added, to keep the order, and are passed over where the list is used.
 		apparelItems = new List<ApparelItem>();
 
 		if ( Hair == null ) Debug.LogWarning(getName() + ": No Hair!");
@@ -196,7 +197,7 @@ public class AvatarItem : Neuron {
 		
 		foreach( ApparelItem apparel in apparelItems )
 		{
-			apparel.setSkinColor(skinColor);
+			if ( apparel != null ) apparel.setSkinColor(skinColor);
 		}
 		// Throws if Initialise has not filled faceMeshMaterials.
 		foreach( Material material in faceMeshMaterials ) {
@@ -270,9 +271,9 @@ public class AvatarItem : Neuron {
 		// scales back by dividing by 255.
 		parent.add(string.Format("<color name=\"{0}\" r=\"{1}\" g=\"{2}\" b=\"{3}\" a=\"255\" byte=\"True\"/>",
 			name,
-			(int)(float.Parse(colors[0])*255),
-			(int)(float.Parse(colors[1])*255),
-			(int)(float.Parse(colors[2])*255)));
+			(int)(float.Parse(colors[0], CultureInfo.InvariantCulture)*255),
+			(int)(float.Parse(colors[1], CultureInfo.InvariantCulture)*255),
+			(int)(float.Parse(colors[2], CultureInfo.InvariantCulture)*255)));
 	}
 	
 	public static string ExtractNumbers(string expr)
@@ -337,11 +338,11 @@ public class AvatarItem : Neuron {
 		return "<"+node+">"+val+"</"+node+">";
 	}
 	private string col(Color _col){
-		return _col.r+","+_col.g+","+_col.b+","+_col.a;
+		return string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", _col.r, _col.g, _col.b, _col.a);
 	}
 	private Color col(string _col){
 		string[] col = _col.Split(new char[] {','});
-		return new Color(float.Parse(col[0]),float.Parse(col[1]),float.Parse(col[2]),float.Parse(col[3]));
+		return new Color(float.Parse(col[0], CultureInfo.InvariantCulture),float.Parse(col[1], CultureInfo.InvariantCulture),float.Parse(col[2], CultureInfo.InvariantCulture),float.Parse(col[3], CultureInfo.InvariantCulture));
 	}
 	
 	private void listChildrenOfNeuronToDepth(Neuron neuronToListChildrenOf, int depth, string prefix = "") {

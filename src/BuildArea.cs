@@ -116,7 +116,7 @@ public class BuildArea
 			else
 			{
 				hotspot.animation.Stop();
-				hotspot.renderer.material.color = new Color(1, hotspot.renderer.material.color.r, hotspot.renderer.material.color.g, hotspot.renderer.material.color.b);
+				hotspot.renderer.material.color = new Color(hotspot.renderer.material.color.r, hotspot.renderer.material.color.g, hotspot.renderer.material.color.b, 1);
 			}
 		}
 			

@@ -146,9 +146,9 @@ public class Carousel : MonoBehaviour
 		if ( Vector3.Distance(transform.position, targetPos) > Carousel.MOVEMENT_CYCLES_PER_SECOND ) {
 			transform.position = Vector3.SmoothDamp(transform.position, targetPos, ref moveVel, Carousel.SLIDE_TIME, 999f, Time.deltaTime);
 		}
-		// Hide only starts the slide. The GameObject is deactivated here once it is within 0.1 of
-		// hiddenPos.
-		visible = Vector3.Distance(transform.position, hiddenPos) > Carousel.MOVEMENT_CYCLES_PER_SECOND;
+		// Hide only starts the slide. The GameObject is deactivated here once the slide to hiddenPos
+		// is within 0.1 of it.
+		visible = targetPos != hiddenPos || Vector3.Distance(transform.position, hiddenPos) > Carousel.MOVEMENT_CYCLES_PER_SECOND;
 	}
 	
 	public void Show()

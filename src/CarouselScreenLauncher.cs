@@ -59,11 +59,10 @@ public class CarouselScreenLauncher : MonoBehaviour
                         cam1Pos.transform.rotation = cam.rotation;
                     }
                     // The lerp is skipped when the camera is already within 1 mm of the pose. The
-                    // screen is opened directly below anyway, so the flow never waits on the
-                    // callback.
+                    // screen is opened directly below, so the lerp takes no callback.
                     if (Vector3.Distance(cam1Pos.transform.position, cam.position) > 0.001f && cam1TransformLerp != null)
                     {
-                        cam1TransformLerp.Init(cam, cam, cam1Pos, 1, onCameraAnimationComplete);
+                        cam1TransformLerp.Init(cam, cam, cam1Pos, 1);
                     }
                     GameState.Instance.mode = GameState.Mode.Stage1;
                     GameState.Instance.next = "Placement Screen";

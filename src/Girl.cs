@@ -12,7 +12,7 @@ public class Girl : MonoBehaviour
 {
 
 	public AnimationClip startAnim;
-	public static string[] idleAnims = new string[] { "nina@bored", "nina@bashful", "nina@happy_idle", "nina@joyful_jump", "wave", "nina@dance" };
+	public static string[] idleAnims = new string[] { "nina@bored", "nina@bashful", "nina@happy_idle", "nina@joyful_jump", "nina@wave", "nina@dance" };
 	
 	
 	public string avatarName = "Default";
@@ -93,7 +93,7 @@ public class Girl : MonoBehaviour
 			else if((identifier == "F_")||(meshObject.name == "Head") || meshObject.name == "HeadMesh")
 			{
 				meshObject.active = true;
-				meshObject.renderer.materials = new Material[3];
+				meshObject.renderer.materials = new Material[] { new Material(Shader.Find(friendsShaderName)), new Material(Shader.Find(friendsShaderName)), new Material(Shader.Find(friendsShaderName)) };
 				meshObject.renderer.materials[0].shader = Shader.Find(friendsShaderName);
 				meshObject.renderer.materials[1].shader = Shader.Find(friendsShaderName);
 				meshObject.renderer.materials[2].shader = Shader.Find(friendsShaderName);
@@ -186,7 +186,8 @@ public class Girl : MonoBehaviour
 		// The apparel index is used as the reel ID, so apparelItems must follow the order hair,
 		// top, bottom, shoes, face.
 		for(int i=0; i<avatar.apparelItems.Count; i++)
-			updateBodyPartMeshMaterial(i, avatar.apparelItems[i]);
+			if(avatar.apparelItems[i] != null)
+				updateBodyPartMeshMaterial(i, avatar.apparelItems[i]);
 		
 		// update skin color
 		updateSkinTone(avatar.skinColor);
@@ -271,7 +272,7 @@ public class Girl : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Matches whole names only, across all descendants, not just direct children.
+	/// Matches names that contain the given text, across all descendants, not just direct children.
 	/// </summary>
 	private List<GameObject> findAllChildrenWhosNameIncludes(string name)
 	{
@@ -284,7 +285,7 @@ public class Girl : MonoBehaviour
 	{
 		foreach (Transform child in root)
 		{
-			if(child.gameObject.name == name)
+			if(child.gameObject.name.Contains(name))
 			{
 				ret.Add(child.gameObject);
 			}

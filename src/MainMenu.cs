@@ -107,6 +107,7 @@ public class MainMenu : MonoBehaviour
         if (fadeTime <= 0)
         {
             fadeTime = 0;
+            black._object.alpha = 0;
         }
     }
 }

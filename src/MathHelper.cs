@@ -39,7 +39,7 @@ public class MathHelper
         // side.
         var sign = Mathf.Sign(GetAngle(originRotation*Vector3.forward, destinationPosition - originPosition, originRotation*Vector3.up));
 
-        var center = originPosition + originRotation*Vector3.left*sign*radius;
+        var center = originPosition + originRotation*Vector3.right*sign*radius;
 
         return center;
     }
@@ -48,9 +48,10 @@ public class MathHelper
     {
         var angle = 2*Mathf.PI/360*(Vector3.Angle(originRotation*Vector3.forward, destinationPosition - originPosition));
 
-        // Computes d·cos θ / sin θ, with θ the angle between the heading and the destination. d =
-        // 10 at 45° gives 10, 0° divides by zero, and 90° gives about 0.
-        return Mathf.Abs(Vector3.Distance(originPosition, destinationPosition) * Mathf.Cos(angle) / Mathf.Sin(angle));
+        // Computes d / (2 sin θ), with θ the angle between the heading and the destination: the
+        // circle that leaves along the heading and passes through the destination. d = 10 at 90°
+        // gives 5, and 0° divides by zero.
+        return Mathf.Abs(Vector3.Distance(originPosition, destinationPosition) / (2 * Mathf.Sin(angle)));
     }
 
     public static float GetCircleRadius(float maxSpeed, float grip, float gravity)

@@ -120,9 +120,9 @@ public class PlacementScreen : MonoBehaviour
 		// frame.
 		DropSelectedItem();
 
-		// End poses found earlier are kept. They are only collected again once
-		// ActivateItemEndPoses has emptied the array.
-		if (itemEndPoses == null || itemEndPoses.Length == 0)
+		// End poses are collected from the first stage of each build and kept through its later
+		// stages, until ActivateItemEndPoses has emptied the array.
+		if (itemEndPoses == null || itemEndPoses.Length == 0 || GameState.Instance.mode == GameState.Mode.Stage1)
 			itemEndPoses = itemClone.GetComponentsInChildren<ItemEndPose>();
 
 		if (help)

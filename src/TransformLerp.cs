@@ -13,7 +13,7 @@ public class TransformLerp : MonoBehaviour
     float duration, time;
     OnComplete onComplete;
 
-    void Start()
+    void Awake()
     {
         duration = 0.0f;
         time = 0.0f;

@@ -121,11 +121,13 @@ namespace UnityEngine
 		public void Apply() { }
 	}
 
-	/// <summary>Draws nothing; its materials are instances of its own once read, blank where none is set.</summary>
+	/// <summary>Draws nothing; its materials are instances of its own once read, blank where none is set.
+	/// A slot left empty in an array given to materials stays null, as in the engine.</summary>
 	public class Renderer : Component
 	{
 		Material[] _materials = new Material[1];
 		bool[] _owned = new bool[1];
+		bool _given;
 		public bool enabled = true;
 
 		public Material sharedMaterial { get { return _materials[0]; } set { _materials[0] = value; _owned[0] = false; } }
@@ -142,12 +144,13 @@ namespace UnityEngine
 			{
 				_materials = (Material[])value.Clone();
 				_owned = new bool[value.Length];
+				_given = true;
 			}
 		}
 
 		Material Instance(int i)
 		{
-			if (_materials[i] == null) _materials[i] = new Material(Shader.Find("Diffuse"));
+			if (_materials[i] == null) { if (_given) return null; _materials[i] = new Material(Shader.Find("Diffuse")); }
 			else if (!_owned[i]) _materials[i] = new Material(_materials[i]);
 			_owned[i] = true;
 			return _materials[i];

@@ -1,13 +1,28 @@
+using System;
+using System.Globalization;
 using System.IO;
 using TorroNor;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Avatars: saved with the account, loaded onto the player's girl, shown by her meshes.
+/// Avatars: saved with the account, loaded onto the player's girl, shown by her meshes; in a
+/// locale whose decimal separator is a comma.
 /// </summary>
-public class AvatarTests
+public class AvatarTests : IDisposable
 {
+	private readonly CultureInfo culture = CultureInfo.CurrentCulture;
+
+	public AvatarTests()
+	{
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+	}
+
+	public void Dispose()
+	{
+		CultureInfo.CurrentCulture = culture;
+	}
+
 	/// <summary>Mia's avatar as it saves, with the bowl cut and a bow.</summary>
 	private static string SavedAvatar()
 	{
@@ -42,6 +57,26 @@ public class AvatarTests
 		Color top = Facades<AvatarFacade>.Instance["Mia"].Top.Color;
 		Assert.Equal(top.g, PlayerMesh(player.avatar.Top.MeshName).renderer.material.GetColor("_ClothingColor").g, 2);
 		Assert.Equal(player.avatar.skinColor, PlayerMesh("Head").renderer.materials[0].GetColor("_SkinColor"));
+		player.setHairAccessory("A_Starpin");
+		Assert.False(PlayerMesh("A_Bow_2").activeSelf);
+		Assert.True(PlayerMesh("A_Starpin_2").activeSelf);
+	}
+
+	[Fact]
+	public void SavedAvatar_WithoutShoes_KeepsTheGirlsShoes()
+	{
+		string saved = SavedAvatar();
+		saved = saved.Remove(saved.IndexOf("<s>"), saved.IndexOf("</s>") + 4 - saved.IndexOf("<s>"));
+		Play.Boot("ann", lufdata =>
+		{
+			Directory.CreateDirectory(Path.Combine(lufdata, "ann"));
+			File.WriteAllText(Path.Combine(lufdata, "ann", "state_common.xml"), saved);
+		});
+		Girl player = GameObject.FindWithTag(GamesMaker.PLAYER_TAG).GetComponentInChildren<Girl>();
+		Assert.Equal("Custom", player.avatar.getName());
+		Assert.Null(player.avatar.Shoes);
+		Assert.Empty(Engine.exceptions);
+		Assert.True(PlayerMesh("H_Bowl_Cut").activeSelf);
 	}
 
 	[Fact]

@@ -189,6 +189,9 @@ public class PlayTests
 		Play.Do("click Next", "wait 2");
 		Assert.Equal(GameState.Mode.Stage2, GameState.Instance.mode);
 		Assert.Equal("CarouselScreen", Play.Location);
+		Play.Do("click backButton", "wait 3");
+		Play.PlaceSelected();
+		Assert.Equal(new[] { PlacementScreen.Instance.itemClone.GetComponentInChildren<ItemEndPose>() }, PlacementScreen.Instance.itemEndPoses);
 	}
 
 	[Fact]

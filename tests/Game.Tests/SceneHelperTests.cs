@@ -14,7 +14,6 @@ public class SceneHelperTests
 		to.position = new Vector3(10, 0, 0);
 		to.rotation = Quaternion.Euler(0, 90, 0);
 		TransformLerp lerp = new GameObject("Lerp").AddComponent<TransformLerp>();
-		Engine.Frame();
 		int done = 0;
 		lerp.Init(mover, from, to, 1, () => done++);
 		Engine.Run(0.5f, 0.1f);
@@ -130,6 +129,9 @@ public class SceneHelperTests
 		Assert.Equal("Mat_Hotspot_Over", area.hotspot.renderer.sharedMaterial.name);
 		Engine.PointAt(null);
 		Assert.False(emitter.emit);
+		area.hotspot.renderer.material.color = new Color(0.2f, 0.4f, 0.6f, 0.5f);
+		area.animEnabled = false;
+		Assert.Equal(new Color(0.2f, 0.4f, 0.6f, 1), area.hotspot.renderer.material.color);
 		Assert.True(GamesMaker.Instance.IsThereAnAreaAvailableForItemType("ItemBar"));
 		GamesMaker.Instance.GetBuildArea("Bar Area 1").available = false;
 		Assert.False(GamesMaker.Instance.IsThereAnAreaAvailableForItemType("ItemBar"));
@@ -173,6 +175,8 @@ public class SceneHelperTests
 		Assert.False(carousel.gameObject.activeSelf);
 		carousel.Show();
 		Vector3 shown = carousel.transform.position;
+		Engine.Frame(0.001f);
+		Assert.True(carousel.gameObject.activeSelf);
 		Play.Do("wait 2");
 		Assert.InRange(shown.y - carousel.transform.position.y, 34.8f, 35.1f);
 		carousel.selectedIndex = -1;

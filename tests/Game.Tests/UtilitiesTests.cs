@@ -33,7 +33,10 @@ public class UtilitiesTests
 		Assert.Equal(90, MathHelper.GetAngle(Vector3.forward, Vector3.right, Vector3.up), 3);
 		Assert.Equal(-90, MathHelper.GetAngle(Vector3.forward, Vector3.left, Vector3.up), 3);
 		Vector3 destination = new Vector3(10, 0, 10);
-		Assert.Equal(14.142f, MathHelper.GetCircleRadius(Vector3.zero, Quaternion.identity, destination), 2);
+		Assert.Equal(10, MathHelper.GetCircleRadius(Vector3.zero, Quaternion.identity, destination), 3);
+		Assert.Equal(5, MathHelper.GetCircleRadius(Vector3.zero, Quaternion.identity, Vector3.right * 10), 3);
+		Assert.Equal(new Vector3(10, 0, 0), MathHelper.GetCircleCenter(Vector3.zero, Quaternion.identity, destination));
+		Assert.Equal(5 * Mathf.PI, MathHelper.GetArcDistance(Vector3.zero, Quaternion.identity, destination), 3);
 		Assert.True(float.IsPositiveInfinity(MathHelper.GetArcDistance(Vector3.zero, Quaternion.identity, Vector3.forward * 5)));
 		Assert.Equal(40, MathHelper.GetCircleRadius(20, 1, 10), 3);
 		Assert.Equal(10, MathHelper.GetMaxSpeed(10, 1, 10), 3);
