@@ -43,8 +43,8 @@ public class Button: MonoBehaviour
 		guiObj.OnMouseOver = new GUIEd_Object.ButtonEvent(OnMouseOver);
 		guiObj.OnMouseOut = new GUIEd_Object.ButtonEvent(OnMouseOut);
 		
-		// The Rollover and Down children are looked up as optional here, but the handlers and
-		// isLocked use them unchecked.
+		// The Rollover and Down children are optional: the handlers and isLocked pass over a missing
+		// one.
 		Transform overObj = transform.Find ("Rollover");
 		if (overObj)
 		{
@@ -63,7 +63,7 @@ public class Button: MonoBehaviour
 		if (lockObj)
 		{
 			lockedState = lockObj.GetComponent<GUIEd_Object> ();
-			lockedState._object.visible = false;
+			lockedState._object.visible = _isLocked;
 		}
 		
 		Transform indObj = transform.Find ("Indicator");
@@ -82,8 +82,8 @@ public class Button: MonoBehaviour
 		if (_isLocked)
 			return;
 		
-		overState._object.visible = false;
-		downState._object.visible = true;
+		if (overState) overState._object.visible = false;
+		if (downState) downState._object.visible = true;
 		
 		Facades<AudioFacade>.Instance.PlaySound (downSound, 1f);
 	}
@@ -94,7 +94,7 @@ public class Button: MonoBehaviour
 		if (_isLocked)
 			return;
 		
-		downState._object.visible = false;
+		if (downState) downState._object.visible = false;
 		
 		Facades<AudioFacade>.Instance.PlaySound (releaseSound, 1f);
 	}
@@ -105,7 +105,7 @@ public class Button: MonoBehaviour
 		if (_isLocked)
 			return;
 		
-		overState._object.visible = true;
+		if (overState) overState._object.visible = true;
 		
 		Facades<AudioFacade>.Instance.PlaySound (overSound, 1f);
 	}
@@ -116,9 +116,9 @@ public class Button: MonoBehaviour
 		if (_isLocked)
 			return;
 		
-		overState._object.visible = false;
+		if (overState) overState._object.visible = false;
 		
-		downState._object.visible = false;
+		if (downState) downState._object.visible = false;
 		
 		Facades<AudioFacade>.Instance.PlaySound (outSound, 1f);
 	}
@@ -143,7 +143,8 @@ public class Button: MonoBehaviour
 	
 	
 	/// <summary>
-	/// Either value hides the over and down states. Init must already have run from Update.
+	/// Either value hides the over and down states. Set before Init runs from Update, it is applied
+	/// to the Locked state when Init runs.
 	/// </summary>
 	public bool isLocked
 	{
@@ -158,8 +159,8 @@ public class Button: MonoBehaviour
 				lockedState._object.visible = value;
 
 			// force replacement of interaction states as needed
-			overState._object.visible = false;
-			downState._object.visible = false;
+			if (overState) overState._object.visible = false;
+			if (downState) downState._object.visible = false;
 		}
 	}
 }

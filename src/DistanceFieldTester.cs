@@ -10,11 +10,16 @@ public class DistanceFieldTester : MonoBehaviour {
 	
 	float range = 2.0f;
 	float radius = 12.0f;
+	Texture2D tex, tex2;
 	
 	void Update()
 	{
-		Texture2D tex = new Texture2D(32,32, TextureFormat.ARGB32,true);
-		Texture2D tex2 = new Texture2D(32,32, TextureFormat.ARGB32,true);
+		// Made once and drawn again every frame.
+		if (tex == null)
+		{
+			tex = new Texture2D(32,32, TextureFormat.ARGB32,true);
+			tex2 = new Texture2D(32,32, TextureFormat.ARGB32,true);
+		}
 		
 		gameObject.renderer.material.mainTexture = tex;
 		

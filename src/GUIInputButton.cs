@@ -3,8 +3,8 @@ using UnityEngine;
 public class GUIInputButton : NeuronEx {
 	const int MOUSE_NONE = -1;
 	const int MOUSE_LEFT = 0;
-	const int MOUSE_MIDDLE = 1;
-	const int MOUSE_RIGHT = 2;
+	const int MOUSE_MIDDLE = 2;
+	const int MOUSE_RIGHT = 1;
 	const string DRAG_ON_HELD_STRING = "dragOnHeld";
 	const string LEAVE_ON_DRAG_STRING = "leaveOnDrag";
 	public const string INSIDE_CLIPPING_AREA_STRING = "insideClippingArea";
@@ -128,8 +128,8 @@ public class GUIInputButton : NeuronEx {
 				Enabled = _active && _interactive;
 				if( _editorObject != null ) {
 					// Update stops processing input once disabled, so no real Leave would follow
-					// an Over or Held. This sends the editor object's Leave state directly.
-					if( _interaction == InteractionType.Over || _interaction == InteractionType.Held ) { // fake a leave interaction
+					// a hover or Held. This sends the editor object's Leave state directly.
+					if( _over || _interaction == InteractionType.Held ) { // fake a leave interaction
 						_editorObject.ObjectStateChanged( "Leave" );
 					}
 				}
@@ -209,11 +209,12 @@ public class GUIInputButton : NeuronEx {
 
 		// This reads as (CanInteract && interaction != None) || Leave, so a Leave is always
 		// handled, even while another button owns the interaction. That lets a button clear its
-		// hover or held visuals without taking ownership from the current owner for longer than
-		// this call.
+		// hover or held visuals without taking ownership from the current owner.
 		if ( CanInteract && _interaction != InteractionType.None || _interaction == InteractionType.Leave ) {
 		
-			StartButtonInteraction();
+			if( CanInteract ) {
+				StartButtonInteraction();
+			}
 
 			if( _editorObject != null ) {
 				_editorObject.ObjectStateChanged ( _interaction.ToString() );
@@ -518,6 +519,14 @@ public class GUIInputButton : NeuronEx {
 		/// or none for None.
 		/// </summary>
 		internal void Trigger( InteractionType interactionType ) {
+			// Without an editor object there are no state visuals, signals or delegates, only the
+			// synapse.
+			if( _button._editorObject == null ) {
+				Send( interactionType == InteractionType.Press ? _onPress : interactionType == InteractionType.Release ? _onRelease
+					: interactionType == InteractionType.Held ? _onHeld : interactionType == InteractionType.Over ? _onOver
+					: interactionType == InteractionType.Leave ? _onLeave : null );
+				return;
+			}
 			SetStateVis( _button._editorObject.onPressState, false );
 			SetStateVis( _button._editorObject.onReleaseState, false );
 			SetStateVis( _button._editorObject.onHeldState, false );

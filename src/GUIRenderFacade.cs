@@ -162,6 +162,12 @@ partial class GUIRenderFacade
             return false;
         }
 
+        if (_cameras.ContainsKey(camRootNode.getName()))
+        {
+            Debug.LogWarning("QRX - GUIRenderFacade::CreateCamera - a camera of this name exists already, no camera will be created. Camera:" + camRootNode.getName());
+            return false;
+        }
+
         GameObject gameObject = new GameObject(camRootNode.getName());
         if (gameObject == null)
         {
@@ -217,7 +223,6 @@ partial class GUIRenderFacade
         camera.enabled = enabledNode == null || enabledNode.Boolean;
 
         Debug.Log("Created camera '" + gameObject.name + "', enabled = " + camera.enabled);
-        // Dictionary.Add throws on a duplicate camera name after the GameObject already exists.
         _cameras.Add(camRootNode.getName(), gameObject);
         
         return true;

@@ -98,7 +98,7 @@ public class GUIScreenDock: Neuron, IGUIObject
                     
                     if (_monoScreen != null)
                     {
-                        _monoScreen.enabled = true;
+                        _monoScreen.enabled = false;
                         _monoScreen.SendMessage("OnScreenDeactivated", SendMessageOptions.DontRequireReceiver);
                     }
                 }

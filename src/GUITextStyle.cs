@@ -35,7 +35,7 @@ public class GUITextStyle
         int i = 0;
         foreach (Material mat in _materials)
         {
-            if (mat.name == material.name)
+            if (mat != null && mat.name == material.name)
             {
                 _materials.RemoveAt(i);
                 break;

@@ -23,11 +23,11 @@ public class Slider : MonoBehaviour
         {
             case SlideMode.From:
                 targetPos = transform.localPosition;
-                transform.localPosition += Vector3.right * (x == -1 ? transform.localPosition.x : x);
-                transform.localPosition += Vector3.up * (y == -1 ? transform.localPosition.y : y);
+                transform.localPosition += Vector3.right * (x == -1 ? 0 : x);
+                transform.localPosition += Vector3.up * (y == -1 ? 0 : y);
                 break;
             case SlideMode.To:
-                targetPos = new Vector3(x == -1 ? transform.localPosition.x : x, y == -1 ? transform.localPosition.y : y, transform.position.z);
+                targetPos = new Vector3(x == -1 ? transform.localPosition.x : x, y == -1 ? transform.localPosition.y : y, transform.localPosition.z);
                 break;
         }
     }

@@ -64,9 +64,10 @@ public class TexturePack : MonoBehaviour
 			string[] numbers = value.Split(new char[]{' '});
 			
 			float x, y, w, h;
-			// Values must be separated by single spaces. A line whose first four values do not
-			// parse is dropped without a log.
-			if(!float.TryParse(numbers[0], out x)
+			// Values must be separated by single spaces. A line with fewer than four values, or whose
+			// first four do not parse, is dropped without a log.
+			if(numbers.Length < 4
+			   || !float.TryParse(numbers[0], out x)
 			   || !float.TryParse(numbers[1], out y)
 			   || !float.TryParse(numbers[2], out w)
 			   || !float.TryParse(numbers[3], out h))

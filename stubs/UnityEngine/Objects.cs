@@ -7,6 +7,8 @@ using System.Reflection;
 
 namespace UnityEngine
 {
+	public class MissingReferenceException : Exception { public MissingReferenceException(string message) : base(message) { } }
+
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
 	[AttributeUsage(AttributeTargets.Field)]
@@ -17,7 +19,12 @@ namespace UnityEngine
 		internal bool destroyed;
 		string _name = string.Empty;
 
-		public virtual string name { get { return _name; } set { _name = value; } }
+		/// <summary>Reading a destroyed object's name throws, as in the engine.</summary>
+		public virtual string name
+		{
+			get { if (destroyed) throw new MissingReferenceException("The " + GetType().Name + " has been destroyed."); return _name; }
+			set { _name = value; }
+		}
 
 		public static implicit operator bool(Object o) { return !IsNull(o); }
 

@@ -83,6 +83,16 @@ public class GuiTests
 		Mouse(false);
 		Assert.Equal("pressed First;released ok;", _receiver.heard.Replace("shown;", ""));
 		Assert.Equal("out;held;", delegates);
+		PointAt(125, 110);
+		Input.SetMouseButton(1, true);
+		Engine.Frame();
+		Assert.Equal("Press", first.state);
+		Input.SetMouseButton(1, false);
+		for (int frame = 0; frame < 3; frame++)
+			PointAt(125, 110);
+		Assert.Equal("Over", first.state);
+		_screen.dock.active = false;
+		Assert.Equal("Leave", first.state);
 	}
 
 	[Fact]
@@ -124,6 +134,18 @@ public class GuiTests
 	}
 
 	[Fact]
+	public void InputWithoutEditorObject_SendsItsSynapses()
+	{
+		GUIEd_Object bare = null;
+		Panel(() => bare = Gui(_screen.transform, "Bare", new Rect(100, 100, 50, 20)));
+		bare._object.add("<GUIInputButton name=\"input\"><synapse name=\"onPress\" ref=\"/FlowFacade\" link=\"Main Menu\">followLink</synapse></GUIInputButton>");
+		PointAt(120, 110);
+		Mouse(true);
+		Assert.Empty(Engine.exceptions);
+		Assert.Equal("MainMenu", Play.Location);
+	}
+
+	[Fact]
 	public void Messages_TurnButtonsOffAndOn()
 	{
 		GUIEd_Object button = null;
@@ -162,9 +184,14 @@ public class GuiTests
 	[Fact]
 	public void Button_ShowsItsStatesPlaysItsSoundsAndLocks()
 	{
-		Button button = null;
+		Button button = null, plain = null;
 		Panel(() =>
 		{
+			GUIEd_Object bare = Gui(_screen.transform, "Plain", new Rect(300, 100, 50, 20), true);
+			Gui(bare.transform, "Locked", new Rect(0, 0, 5, 5));
+			plain = bare.gameObject.AddComponent<Button>();
+			plain.downSound = "plain";
+			plain.isLocked = true;
 			GUIEd_Object gui = Gui(_screen.transform, "Button", new Rect(100, 100, 50, 20), true);
 			foreach (string state in new[] { "Rollover", "Down", "Locked", "Indicator" })
 				Gui(gui.transform, state, new Rect(0, 0, 5, 5));
@@ -193,6 +220,13 @@ public class GuiTests
 		PointAt(120, 110);
 		Assert.False(Play.Gui("Panel/Button/Rollover").visible);
 		Assert.Equal(string.Empty, Play.Since(ref mark));
+		Assert.True(Play.Gui("Panel/Plain/Locked").visible);
+		plain.isLocked = false;
+		PointAt(320, 110);
+		Mouse(true);
+		Mouse(false);
+		Assert.Contains("Sound: plain", Play.Since(ref mark));
+		Assert.Empty(Engine.exceptions);
 	}
 
 	[Fact]
@@ -239,6 +273,9 @@ public class GuiTests
 		GUITextStyle style = new GUITextStyle(settings);
 		Material old = new Material(Shader.Find("Text")) { name = "Title" }, newest = new Material(Shader.Find("Text")) { name = "Title" };
 		newest.mainTexture = new Texture2D(256, 64);
+		Material closed = new Material(Shader.Find("Text")) { name = "Closed" };
+		style.AddMaterial(closed);
+		Object.Destroy(closed);
 		style.AddMaterial(old);
 		style.AddMaterial(newest);
 		style.ConfigureShaders();
@@ -267,5 +304,7 @@ public class GuiTests
 		Assert.Equal(0, field.GetPixel(0, 0).a);
 		Assert.Equal(1, field.GetPixel(20, 16).a);
 		Assert.Equal(1, ((Texture2D)comparison.renderer.material.mainTexture).GetPixel(20, 16).r);
+		Engine.Frame(0.5f);
+		Assert.Same(field, tester.renderer.material.mainTexture);
 	}
 }

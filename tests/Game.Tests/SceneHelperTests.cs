@@ -64,9 +64,10 @@ public class SceneHelperTests
 	{
 		Play.Quiet();
 		Slider slider = new GameObject("Panel").AddComponent<Slider>();
+		slider.transform.parent = new GameObject("Screen") { transform = { position = new Vector3(0, 0, 5) } }.transform;
 		slider.transform.localPosition = new Vector3(10, 20, 0);
 		slider.Init(Slider.SlideMode.From, -1, 500, 0.1f);
-		Assert.Equal(new Vector3(20, 520, 0), slider.transform.localPosition);
+		Assert.Equal(new Vector3(10, 520, 0), slider.transform.localPosition);
 		Assert.True(slider.IsAnimating());
 		Engine.Run(1);
 		Assert.False(slider.IsAnimating());
@@ -75,6 +76,7 @@ public class SceneHelperTests
 		Engine.Run(1);
 		Assert.Equal(100, slider.transform.localPosition.x, 0);
 		Assert.Equal(20, slider.transform.localPosition.y, 0);
+		Assert.Equal(0, slider.transform.localPosition.z, 0);
 	}
 
 	[Fact]
