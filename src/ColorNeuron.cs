@@ -139,11 +139,11 @@ using TorroNor;
 		}
 		
 		public static Color HashToColor(string hash) {
-			// Append "00" for webhex strings (e.g. "D85BB0") = #RRGGBB
+			// Append "FF" for webhex strings (e.g. "D85BB0") = #RRGGBB
 			if (hash.Length == 6)
 			{
-				// Six-digit codes get alpha 00, so they come out fully transparent.
-				hash += "00";
+				// Six-digit codes get alpha FF, so they come out opaque.
+				hash += "FF";
 			}
 			
 			uint valueAsUint = uint.Parse(hash, System.Globalization.NumberStyles.HexNumber);

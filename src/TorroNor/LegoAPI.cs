@@ -84,8 +84,8 @@ public class LegoAPI
 	public string loginURL = string.Empty;
 	
 	/// <summary>
-	/// Parsed once on first access and then cached. A later load that replaces xmlStringLoaded does
-	/// not refresh this document. An empty string makes LoadXml throw.
+	/// Parsed on the first access after each load and then cached. An empty string, when nothing is
+	/// saved, reads as an empty save.
 	/// </summary>
 	public XmlDocument loadedCommonXml
 	{
@@ -95,9 +95,9 @@ public class LegoAPI
 			{
 				_loadedCommonXml = new XmlDocument();
 				_loadedCommonXml.XmlResolver = null;
-				// Unescapes the four entities before parsing. &amp; is replaced first, so
-				// "&amp;lt;" becomes "<" rather than "&lt;".
-				string temp = xmlStringLoaded.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;",">").Replace("&quot;", "\"");
+				// Unescapes the four entities before parsing. &amp; is replaced last, so
+				// "&amp;lt;" becomes "&lt;" rather than "<".
+				string temp = (xmlStringLoaded.Length == 0 ? "<save></save>" : xmlStringLoaded).Replace("&lt;", "<").Replace("&gt;",">").Replace("&quot;", "\"").Replace("&amp;", "&");
 				_loadedCommonXml.LoadXml(temp);
 			}
 			return _loadedCommonXml;
@@ -112,7 +112,7 @@ public class LegoAPI
 			{
 				_loadedGameXml = new XmlDocument();
 				_loadedGameXml.XmlResolver = null;
-				string temp = xmlStringGameLoaded.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;",">").Replace("&quot;", "\"");
+				string temp = (xmlStringGameLoaded.Length == 0 ? "<save></save>" : xmlStringGameLoaded).Replace("&lt;", "<").Replace("&gt;",">").Replace("&quot;", "\"").Replace("&amp;", "&");
 				_loadedGameXml.LoadXml(temp);
 			}
 			return _loadedGameXml;
@@ -120,7 +120,7 @@ public class LegoAPI
 	}
 	
 	/// <summary>
-	/// Built from xmlStringLoaded, the common slot, and cached the same way as loadedCommonXml.
+	/// Built from xmlStringLoaded, the common slot, and cached until the next load, as loadedCommonXml.
 	/// </summary>
 	public Neuron loadedDataNeuronHierarchy
 	{
@@ -271,30 +271,28 @@ public class LegoAPI
 				UserNotSignedIn(eData);
 				break;
 				case ELastRequest.LOAD_GAME:
-				// Called without a null check, unlike the early-return paths. The matching fail
-				// callback must be non-null when a request reaches this point.
-				onLoadFail();
+				if(onLoadFail != null) onLoadFail();
 				break;
 				case ELastRequest.SAVE_COMMON_GAME:
-				onSaveCommonFail();
+				if(onSaveCommonFail != null) onSaveCommonFail();
 				break;
 				case ELastRequest.SAVE_POOL_GAME:
-				onSaveFail();
+				if(onSaveFail != null) onSaveFail();
 				break;
 				case ELastRequest.GET_LOG_IN_URL:
-				onGetLoginURLFail();
+				if(onGetLoginURLFail != null) onGetLoginURLFail();
 				break;
 				case ELastRequest.BALANCE:
-				onBalanceFail();
+				if(onBalanceFail != null) onBalanceFail();
 				break;
 				case ELastRequest.WITHDRAW:
-				onWithdrawFail();
+				if(onWithdrawFail != null) onWithdrawFail();
 				break;
 				case ELastRequest.DEPOSIT:
-				onDepositFail();
+				if(onDepositFail != null) onDepositFail();
 				break;
 				case ELastRequest.FRIENDSHIPLIST:
-				onFriendshipListFail();
+				if(onFriendshipListFail != null) onFriendshipListFail();
 				break;
 				default:
 				break;
@@ -335,6 +333,7 @@ public class LegoAPI
 				DepositCurrency(currentDeposit, onDepositSuccess, onDepositFail);
 				break;
 				case ELastRequest.FRIENDSHIPLIST:
+				GetFriendshipList(onFriendshipListSuccess, onFriendshipListFail);
 				break;
 				default:
 				break;
@@ -582,8 +581,17 @@ public class LegoAPI
 		attempts = 1;
 		lastRequest = ELastRequest.NOTHING;
 		
-		// A missing "save" value stores an empty string. The loadedCommonXml and loadedGameXml
-		// getters cannot parse an empty string.
+		// The documents parsed from the previous load are dropped. A missing "save" value stores an
+		// empty string, which the loadedCommonXml and loadedGameXml getters read as an empty save.
+		if(isLoadCommon)
+		{
+			_loadedCommonXml = null;
+			_loadedDataNeuronHierarchy = null;
+		}
+		else
+		{
+			_loadedGameXml = null;
+		}
 		if(eData == null || eData.getVal("save") == null)
 		{
 			if(isLoadCommon)
@@ -629,11 +637,14 @@ public class LegoAPI
 		getLoginURLRequest.execute();
 	}
 	
-	/// <summary>
-	/// Unlike the other success handlers, this one does not check ErrorText.
-	/// </summary>
 	private void onSuccessfulLoginURLRequest(StateServiceEventData eData)
 	{
+		if(eData.ErrorText.Length > 0 && eData.ErrorText != "Response was empty")
+		{
+			Fail(eData);
+			return;
+		}
+		
 		lastRequest = ELastRequest.NOTHING;
 		attempts = 1;
 		
@@ -860,7 +871,7 @@ public class LegoAPI
 			foreach(string friend in Instance.friendsList)
             {
                XmlDocument friendDoc = new XmlDocument();
-               string temp = friend.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;",">").Replace("&quot;", "\"");
+               string temp = friend.Replace("&lt;", "<").Replace("&gt;",">").Replace("&quot;", "\"").Replace("&amp;", "&");
                UnityEngine.Debug.Log("FriendData [" + temp + "]");
             }
 		}

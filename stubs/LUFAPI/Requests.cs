@@ -148,7 +148,7 @@ namespace LUFAPI.net.stateservice
 		}
 	}
 
-	/// <summary>Reads the saved state as the value "save": every user's state starts empty.</summary>
+	/// <summary>Reads the saved state as the value "save"; a user who has saved nothing gets no such value.</summary>
 	public class GetState : AStateServiceRequest
 	{
 		public GetState(int slot, int version) { }
@@ -159,7 +159,8 @@ namespace LUFAPI.net.stateservice
 			string state;
 			if (!cache.TryGetValue(file, out state) && File.Exists(file))
 				cache[file] = state = File.ReadAllText(file);
-			data.values["save"] = data.ResponseText = state ?? string.Empty;
+			if (state != null) data.values["save"] = state;
+			data.ResponseText = state ?? string.Empty;
 		}
 	}
 

@@ -61,12 +61,20 @@ public class AccountTests
 		api.LoadCommonGame(Succeeded, Failed);
 		Assert.Equal("<save><avatar><id>me</id></avatar></save>", api.xmlStringLoaded);
 		Assert.Equal("me", api.loadedDataNeuronHierarchy.getText("avatar/id"));
+		api.LoadPoolGame(Succeeded, Failed);
+		Assert.Equal(0, api.loadedGameXml.DocumentElement.ChildNodes.Count);
 		XmlDocument save = new XmlDocument();
 		save.LoadXml("<save><OwnedItems>a,b</OwnedItems></save>");
 		api.SavePoolGame(save, Succeeded, Failed);
 		api.LoadPoolGame(Succeeded, Failed);
 		Assert.Equal("<save><OwnedItems>a,b</OwnedItems></save>", api.xmlStringGameLoaded);
-		Assert.Equal(4, _succeeded);
+		Assert.Equal("a,b", api.loadedGameXml.DocumentElement.InnerText);
+		Assert.Equal(5, _succeeded);
+		save.LoadXml("<save><avatar><id>you</id></avatar></save>");
+		api.SaveCommonGame(save, Succeeded, Failed);
+		api.LoadCommonGame(Succeeded, Failed);
+		Assert.Equal("you", api.loadedDataNeuronHierarchy.getText("avatar/id"));
+		Assert.Equal("you", api.loadedCommonXml.DocumentElement.InnerText);
 		api.GetLoginURL(Succeeded, Failed);
 		Assert.EndsWith("/login", api.loginURL);
 	}
@@ -111,6 +119,15 @@ public class AccountTests
 		api.GetFriendshipList(Succeeded, Failed);
 		Assert.Equal(new[] { "<avatar><id>bob</id></avatar>" }, api.friendsList);
 		Assert.Equal("bob", api.xmlFriendshipList.DocumentElement.FirstChild.Attributes["name"].Value);
+		File.WriteAllText(Path.Combine(_folder, "dog"), "a file, not a folder");
+		Directory.CreateDirectory(Path.Combine(_folder, "cat"));
+		File.WriteAllText(Path.Combine(_folder, "cat", "friends.txt"), "dog\n");
+		SignIn("cat");
+		api.GetFriendshipList(Succeeded, Failed);
+		Assert.Contains("LUF making attempt 3", Play.Log.ToString());
+		Assert.Equal(1, _failed);
+		api.GetFriendshipList(Succeeded, null);
+		Assert.Equal(1, _failed);
 	}
 
 	[Fact]

@@ -90,7 +90,7 @@ public class FrameworkTests
 		defaults.hash = "#00FF00FF";
 		Assert.Equal(Color.green, defaults.color);
 		Assert.Equal(1, defaults.getNumber("g"));
-		Assert.Equal(new Color(1, 0, 0, 0), ColorNeuron.HashToColor("FF0000"));
+		Assert.Equal(new Color(1, 0, 0, 1), ColorNeuron.HashToColor("FF0000"));
 	}
 
 	[Fact]
