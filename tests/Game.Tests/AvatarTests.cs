@@ -31,6 +31,17 @@ public class AvatarTests : IDisposable
 			.Replace("<BP>0</BP><meshID>4</meshID>", "<BP>0</BP><meshID>9</meshID>").Replace("<ha></ha>", "<ha>A_Bow</ha>");
 	}
 
+	/// <summary>Starts the game signed in as ann, whose account holds the saved avatar; her girl.</summary>
+	private static Girl SignInWith(string saved)
+	{
+		Play.Boot("ann", lufdata =>
+		{
+			Directory.CreateDirectory(Path.Combine(lufdata, "ann"));
+			File.WriteAllText(Path.Combine(lufdata, "ann", "state_common.xml"), saved);
+		});
+		return GameObject.FindWithTag(GamesMaker.PLAYER_TAG).GetComponentInChildren<Girl>();
+	}
+
 	private static GameObject PlayerMesh(string name)
 	{
 		return GameObject.FindWithTag(GamesMaker.PLAYER_TAG).transform.Find("nina_prefab/" + name).gameObject;
@@ -41,12 +52,7 @@ public class AvatarTests : IDisposable
 	{
 		string saved = SavedAvatar();
 		Color skin = Facades<AvatarFacade>.Instance["Mia"].skinColor;
-		Play.Boot("ann", lufdata =>
-		{
-			Directory.CreateDirectory(Path.Combine(lufdata, "ann"));
-			File.WriteAllText(Path.Combine(lufdata, "ann", "state_common.xml"), saved);
-		});
-		Girl player = GameObject.FindWithTag(GamesMaker.PLAYER_TAG).GetComponentInChildren<Girl>();
+		Girl player = SignInWith(saved);
 		Assert.Equal("Custom", player.avatar.getName());
 		Assert.Equal("H_Bowl_Cut", player.avatar.Hair.MeshName);
 		Assert.True(PlayerMesh("H_Bowl_Cut").activeSelf);
@@ -67,12 +73,7 @@ public class AvatarTests : IDisposable
 	{
 		string saved = SavedAvatar();
 		saved = saved.Remove(saved.IndexOf("<s>"), saved.IndexOf("</s>") + 4 - saved.IndexOf("<s>"));
-		Play.Boot("ann", lufdata =>
-		{
-			Directory.CreateDirectory(Path.Combine(lufdata, "ann"));
-			File.WriteAllText(Path.Combine(lufdata, "ann", "state_common.xml"), saved);
-		});
-		Girl player = GameObject.FindWithTag(GamesMaker.PLAYER_TAG).GetComponentInChildren<Girl>();
+		Girl player = SignInWith(saved);
 		Assert.Equal("Custom", player.avatar.getName());
 		Assert.Null(player.avatar.Shoes);
 		Assert.Empty(Engine.exceptions);
