@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class AudioAasdasd : MonoBehaviour 
+public class IntroAudio : MonoBehaviour 
 {
 
 	// Use this for initialization
