@@ -243,10 +243,10 @@ public class ApparelItem : Neuron {
 	}
 	
 	/// <summary>
-	/// Gets or sets the material I.
+	/// Gets or sets the material ID.
 	/// </summary>
 	/// <value>
-	/// The material I.
+	/// The material ID.
 	/// </value>
 	public int MaterialID {
 		// The child neuron is created on first access, so an item with no stored value reads the

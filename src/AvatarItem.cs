@@ -82,10 +82,10 @@ public class AvatarItem : Neuron {
 			// Get the neuron attached to the face part
 			Neuron facenode = tryGetChild("face_" + facePart);
 			// Get the material for this
-			string muterialPath = string.Format("faces/matFace_{0}{1}", facePart, facenode.tryGetNeuron("material").Value.String);
-			Neuron material = avatarItems.apparel.tryGetNeuron(muterialPath);
+			string materialPath = string.Format("faces/matFace_{0}{1}", facePart, facenode.tryGetNeuron("material").Value.String);
+			Neuron material = avatarItems.apparel.tryGetNeuron(materialPath);
 			if (material == null) {
-				Debug.LogWarning("Could not find material " + muterialPath + " in apparel data");
+				Debug.LogWarning("Could not find material " + materialPath + " in apparel data");
 				// Stopping early leaves later face parts, the face materials and the skin colour
 				// unapplied.
 				return;

@@ -227,7 +227,7 @@ public class Carousel : MonoBehaviour
 		}
 	}
 	
-	void SetListVisibe(List<GameObject> items, bool isVisible)
+	void SetListVisible(List<GameObject> items, bool isVisible)
 	{
 		if ( items != null ) {
 			foreach ( var g in items ) {

@@ -34,20 +34,20 @@ public class DistanceFieldTester : MonoBehaviour {
 				float r = radius - pos.magnitude;
 				// r is in pixels inside the circle. range is the slope and +0.5 centres the edge.
 				// At range 2, values go from 0 to 1 between r = -0.25 and r = 0.25.
-				float crlFLD = Mathf.Clamp01( r * range + 0.5f );
+				float circleField = Mathf.Clamp01( r * range + 0.5f );
 				
 				// LINE FIELD
-				Vector2 angle = new Vector2(Mathf.Cos(Time.time), Mathf.Sin(Time.time));
+				Vector2 normal = new Vector2(Mathf.Cos(Time.time), Mathf.Sin(Time.time));
 				// Signed distance from the line through the centre. The normal turns once every 2π
 				// seconds.
-				float prl = Vector2.Dot(pos, angle);
-				float lineFLD = Mathf.Clamp01( prl * range + 0.5f );
+				float lineDistance = Vector2.Dot(pos, normal);
+				float lineField = Mathf.Clamp01( lineDistance * range + 0.5f );
 				
 				// FIELD INTERSECTION
-				float finalFLD = Mathf.Min(crlFLD, lineFLD);
+				float finalField = Mathf.Min(circleField, lineField);
 				
-				Color col 	= new Color(0.5f,0,0,finalFLD);
-				Color col2 	= new Color(finalFLD, finalFLD, finalFLD, 1 );
+				Color col 	= new Color(0.5f,0,0,finalField);
+				Color col2 	= new Color(finalField, finalField, finalField, 1 );
 				
 				tex.SetPixel(j, i, col);
 				tex2.SetPixel(j, i, col2);

@@ -369,14 +369,14 @@ public class GUIInputButton : NeuronEx {
 		var moveMaxY = parentBounds.height - bounds.height;
 		var unClampedX = _pressXOffset + delta.x;
 		var unClampedY = _pressYOffset + delta.y;
-		var mClampedX = Mathf.Clamp( unClampedX, 0f, moveMaxX );
-		var mClampedY = Mathf.Clamp( unClampedY, 0f, moveMaxY );
+		var clampedX = Mathf.Clamp( unClampedX, 0f, moveMaxX );
+		var clampedY = Mathf.Clamp( unClampedY, 0f, moveMaxY );
 
-		_guiObject.bounds.xoffset = mClampedX;
-		_guiObject.bounds.yoffset = mClampedY;
+		_guiObject.bounds.xoffset = clampedX;
+		_guiObject.bounds.yoffset = clampedY;
 
-		_guiObject.setValue( "dragOverflowX", Mathf.Abs( unClampedX - mClampedX ) );
-		_guiObject.setValue( "dragOverflowY", Mathf.Abs( unClampedY - mClampedY ) );
+		_guiObject.setValue( "dragOverflowX", Mathf.Abs( unClampedX - clampedX ) );
+		_guiObject.setValue( "dragOverflowY", Mathf.Abs( unClampedY - clampedY ) );
 	}
 
 	public void SetEditorObject( GUIEd_Object editorObject ) {

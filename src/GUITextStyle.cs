@@ -95,12 +95,12 @@ public class GUITextStyle
         // Pixel offsets become texture units, with y negated. For example, glowx 4 on a 256-wide
         // texture gives 0.015625. With no texture, the raw values pass through.
         float offsetU = _textStyle.glowx / (texture == null ? 1.0f : texture.width);
-        float offsetY = _textStyle.glowy / (texture == null ? -1.0f : -texture.height);
+        float offsetV = _textStyle.glowy / (texture == null ? -1.0f : -texture.height);
         
         float start = _textStyle.glowstart;
         float end = _textStyle.glowend;
 
-        return new Vector4(offsetU, offsetY, start, end);
+        return new Vector4(offsetU, offsetV, start, end);
     }
 
     private Color GlowColor

@@ -49,7 +49,7 @@ public class GameDataFacade : Neuron {
 	{
 		Log("Logged in");
 		_loginStatus = LoginStatus.LoggedIn;
-		LegoAPI.Instance.GetBalance(OnGetBallanceSuccess, OnGetBallanceFail);
+		LegoAPI.Instance.GetBalance(OnGetBalanceSuccess, OnGetBalanceFail);
 		LegoAPI.Instance.GetFriendshipList();
 
 		// Load saved game.
@@ -63,13 +63,13 @@ public class GameDataFacade : Neuron {
 		_loginStatus = LoginStatus.NotLoggedIn;
 	}
 
-	private void OnGetBallanceSuccess()
+	private void OnGetBalanceSuccess()
 	{
 		Log("Got ballance: " + LegoAPI.Instance.currentBalance);
 		_cash = LegoAPI.Instance.currentBalance;
 	}
 
-	private void OnGetBallanceFail()
+	private void OnGetBalanceFail()
 	{
 		Log("Failed to get ballance");
 	}

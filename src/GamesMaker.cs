@@ -44,9 +44,9 @@ public class GamesMaker : MonoBehaviour
 		}
 		girls = girlList.ToArray();
 
-		foreach (var todd in timesOfDay)
+		foreach (var tod in timesOfDay)
 		{
-			todd.Init();
+			tod.Init();
 		}
 
 		// create build area array
@@ -237,8 +237,8 @@ public class GamesMaker : MonoBehaviour
 	
 	public void GirlsVisible(System.Boolean visible, bool apartFromLast = false)
 	{
-		Transform griilsTransform = this.transform.Find("GameGirls");
-		foreach (Transform tr in griilsTransform)
+		Transform girlsTransform = this.transform.Find("GameGirls");
+		foreach (Transform tr in girlsTransform)
 		{
 			// apartFromLast leaves Girl_Npc5, the party girl slot, untouched.
 			if ( !apartFromLast || tr.name != "Girl_Npc5" )

@@ -274,14 +274,14 @@ public class Girl : MonoBehaviour
 	/// <summary>
 	/// Matches names that contain the given text, across all descendants, not just direct children.
 	/// </summary>
-	private List<GameObject> findAllChildrenWhosNameIncludes(string name)
+	private List<GameObject> findAllChildrenWhoseNameIncludes(string name)
 	{
 		List<GameObject> ret = new List<GameObject>();
-		findAllChildrenWhosNameIncludes(transform, name, ref ret);
+		findAllChildrenWhoseNameIncludes(transform, name, ref ret);
 		return ret;
 	}
 
-	private void findAllChildrenWhosNameIncludes(Transform root, string name, ref List<GameObject> ret)
+	private void findAllChildrenWhoseNameIncludes(Transform root, string name, ref List<GameObject> ret)
 	{
 		foreach (Transform child in root)
 		{
@@ -289,13 +289,13 @@ public class Girl : MonoBehaviour
 			{
 				ret.Add(child.gameObject);
 			}
-			findAllChildrenWhosNameIncludes(child, name, ref ret);
+			findAllChildrenWhoseNameIncludes(child, name, ref ret);
 		}
 	}
 	
 	public void activateBodyPart(string bodyPartName, bool isActive)
 	{
-		List<GameObject> bodyPartObjs = findAllChildrenWhosNameIncludes(bodyPartName);
+		List<GameObject> bodyPartObjs = findAllChildrenWhoseNameIncludes(bodyPartName);
 		
 		if(bodyPartObjs.Count > 0)
 		{
