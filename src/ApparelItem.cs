@@ -225,7 +225,7 @@ public class ApparelItem : Neuron {
 	private int MeshID { 
 		get { return meshID;} 
 		set {
-			setValue("mesh",(float)value);
+			setValue("mesh",value);
 			meshID = value;
 		} 
 	}
@@ -261,7 +261,7 @@ public class ApparelItem : Neuron {
 			if (materialID == null) {
 				materialID = getChild("material", true);
 			}
-			setValue("material",(float)value);
+			setValue("material",value);
 		}
 	}
 	
@@ -277,7 +277,7 @@ public class ApparelItem : Neuron {
 			if (bodyPartID == null) {
 				bodyPartID = getChild("bodyPart", true);
 			}
-			setValue("bodyPart",(float)value);
+			setValue("bodyPart",value);
 		}
 	}
 
@@ -292,7 +292,7 @@ public class ApparelItem : Neuron {
 			if (moneyValue == null) {
 				moneyValue = getChild("money", true);
 			}
-			setValue("money",(float)value);
+			setValue("money",value);
 		}
 	}
 

@@ -148,10 +148,10 @@ using TorroNor;
 			
 			uint valueAsUint = uint.Parse(hash, System.Globalization.NumberStyles.HexNumber);
 			return new Color(
-				(float)((valueAsUint >> 24) & 0xFF) / 255.0f,	// R
-				(float)((valueAsUint >> 16) & 0xFF) / 255.0f,	// G
-				(float)((valueAsUint >> 8) & 0xFF) / 255.0f,	// B
-				(float)((valueAsUint >> 0) & 0xFF) / 255.0f		// A
+				((valueAsUint >> 24) & 0xFF) / 255.0f,	// R
+				((valueAsUint >> 16) & 0xFF) / 255.0f,	// G
+				((valueAsUint >> 8) & 0xFF) / 255.0f,	// B
+				((valueAsUint >> 0) & 0xFF) / 255.0f		// A
 				);
 		}
 		

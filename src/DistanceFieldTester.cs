@@ -28,7 +28,7 @@ public class DistanceFieldTester : MonoBehaviour {
 		{
 			for(int j = 0; j < tex.width; j++ )
 			{
-				Vector2 pos = new Vector3(j - tex.height/2,i - tex.height/2);
+				Vector2 pos = new Vector2(j - tex.height/2,i - tex.height/2);
 				
 				// CIRCLE FIELD
 				float r = radius - pos.magnitude;

@@ -101,7 +101,7 @@ public class GUIInputButton : NeuronEx {
                 Update();
                 break;
             case INSIDE_CLIPPING_AREA_STRING:
-                _clippingArea = (IGUIClippingArea)(object)getNeuron(messageItem.Text);
+                _clippingArea = (IGUIClippingArea)getNeuron(messageItem.Text);
                 break;
             case INTERACTIVE_STRING:
 				_interactive = true;

@@ -99,7 +99,7 @@ partial class GUIRenderFacade
                 Debug.LogError("QRX - GUIObject::GetSharedGuiMaterial Could not Load Gradient: " + gradientTexture);
             }
             else
-                material.SetTexture("_GradientMap", (Texture)obj);
+                material.SetTexture("_GradientMap", obj);
 		}
 
         _materialDictionary[materialName] = material;

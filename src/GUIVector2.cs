@@ -69,7 +69,7 @@ public class GUIVector2 : Neuron
     
     private void RefreshVectorValue()
     {
-        _vector = new Vector2((float)getNumber("x"), (float)getNumber("y"));
+        _vector = new Vector2(getNumber("x"), getNumber("y"));
     }
     
 

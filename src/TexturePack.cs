@@ -41,8 +41,8 @@ public class TexturePack : MonoBehaviour
 
         // For example, an original width of 1024 with a 512-wide texture gives 0.5, so an x of 100
         // becomes 50.
-        float scaleX = (float)texture.width / originalSize.x;
-        float scaleY = (float)texture.height / originalSize.y;
+        float scaleX = texture.width / originalSize.x;
+        float scaleY = texture.height / originalSize.y;
         
         foreach (string line in lines)
         {
