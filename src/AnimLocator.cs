@@ -15,14 +15,10 @@ public class AnimLocator : MonoBehaviour
 	{
 		get
 		{
-			Girl c;
+			if(!_character)
+				_character = GamesMaker.Instance.GetGirl(gameObject.name);
 			
-			if(_character)
-				c = _character;
-			else 
-				c = _character = GamesMaker.Instance.GetGirl(gameObject.name);
-			
-			return c;
+			return _character;
 		}
 	}
 }

@@ -210,8 +210,7 @@ public class ApparelItem : Neuron {
 		string mat = data.getText("matl");
 		if (mat != string.Empty) {
 			// Keeps only the digits of the material path. For example, "matTop3" becomes 3.
-			int val = int.Parse( AvatarItem.ExtractNumbers(mat));
-			MaterialID = val;
+			MaterialID = int.Parse( AvatarItem.ExtractNumbers(mat));
 		} else{
 			MaterialID = 0;
 		}

@@ -280,9 +280,7 @@ public class AvatarItem : Neuron {
 	{
 		// Splitting on non-digits and joining again drops every other character. For example,
 		// "a1b2" gives "12".
-		string ret = string.Join(null, Regex.Split(expr, "[^\\d]"));
-		
-		return ret;
+		return string.Join(null, Regex.Split(expr, "[^\\d]"));
 	}
 	
 	/// <summary>

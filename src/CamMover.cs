@@ -26,7 +26,6 @@ public class CamMover : MonoBehaviour
         if (Input.GetKey("x"))
             zTmp--;
 
-        Vector3 tmp = new Vector3(Input.GetAxis("Horizontal"), Input.GetAxis("Vertical"), zTmp) * Time.deltaTime * speed;
-        transform.position += tmp;
+        transform.position += new Vector3(Input.GetAxis("Horizontal"), Input.GetAxis("Vertical"), zTmp) * Time.deltaTime * speed;
     }
 }

@@ -125,13 +125,12 @@ using TorroNor;
 		}
 		
 		public static uint ColorToHashValue(Color color) {
-			uint valueAsUint = (
+			return (
 				(((uint)(color.r * 255) << 24) & 0xFF000000)
 				| (((uint)(color.g * 255) << 16) & 0x00FF0000)
 				| (((uint)(color.b * 255) << 8) & 0x0000FF00)
 				| (((uint)(color.a * 255)) & 0x000000FF)
 				);
-			return valueAsUint;
 		}
 		
 		public static string ColorToHash(Color color) {

@@ -41,10 +41,9 @@ public partial class GUIRenderFacade : Neuron
     {
         Debug.Log("Initialising GUI Rendering");
 
-        byte camDepth = 0;
         foreach (Neuron camNode in _cameraNodes)
         {               
-            camDepth += (byte)(CreateCamera(camNode) ? 1 : 0);
+            CreateCamera(camNode);
         }
         
         // The facade becomes reachable only after every configured camera has been attempted.

@@ -142,19 +142,12 @@ public class GUITextStyle
     
     private void ConfigureShader (Material material)
     {
-        Texture mainTex = material.GetTexture("_MainTex");
-        Vector4 edge = Edge;
-        Vector4 outline = Outline;
-        Vector4 glow = Glow(mainTex);
-        Color outlineColor = OutlineColor;
-        Color glowColor = GlowColor;
-
-        material.SetVector("_Edge", edge);
-        material.SetVector("_Outline", outline);
-        material.SetVector("_Glow", glow);
+        material.SetVector("_Edge", Edge);
+        material.SetVector("_Outline", Outline);
+        material.SetVector("_Glow", Glow(material.GetTexture("_MainTex")));
         
-        material.SetColor("_OutlineColor", outlineColor);
-        material.SetColor("_GlowColor", glowColor);
+        material.SetColor("_OutlineColor", OutlineColor);
+        material.SetColor("_GlowColor", GlowColor);
     }
     
     #endregion

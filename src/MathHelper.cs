@@ -39,9 +39,7 @@ public class MathHelper
         // side.
         var sign = Mathf.Sign(GetAngle(originRotation*Vector3.forward, destinationPosition - originPosition, originRotation*Vector3.up));
 
-        var center = originPosition + originRotation*Vector3.right*sign*radius;
-
-        return center;
+        return originPosition + originRotation*Vector3.right*sign*radius;
     }
 
     public static float GetCircleRadius(Vector3 originPosition, Quaternion originRotation, Vector3 destinationPosition)

@@ -120,9 +120,7 @@ public class Vector3Spline : AbstractSpline<Vector3>
         // and closedPath to line up with the positions.
         var upVector = Interpolate(upVectorControlPoints, closedPath, t);
 
-        var rot = Quaternion.LookRotation(positionTPlusOne - positionT, upVector);
-
-        return rot;
+        return Quaternion.LookRotation(positionTPlusOne - positionT, upVector);
     }
 
     public virtual Quaternion InterpolateRotation(Vector3[] positionControlPoints, float[] bankingControlPoints, bool closedPath, float t)
@@ -133,9 +131,7 @@ public class Vector3Spline : AbstractSpline<Vector3>
 
         // Banking is applied after the heading, rolling about the local forward axis by
         // bankingAngle degrees.
-        var rot = Quaternion.LookRotation(positionTPlusOne - positionT) * Quaternion.Euler(0, 0, bankingAngle);
-
-        return rot;
+        return Quaternion.LookRotation(positionTPlusOne - positionT) * Quaternion.Euler(0, 0, bankingAngle);
     }
 
     public static Vector3Spline instance

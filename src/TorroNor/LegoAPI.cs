@@ -97,8 +97,7 @@ public class LegoAPI
 				_loadedCommonXml.XmlResolver = null;
 				// Unescapes the four entities before parsing. &amp; is replaced last, so
 				// "&amp;lt;" becomes "&lt;" rather than "<".
-				string temp = (xmlStringLoaded.Length == 0 ? "<save></save>" : xmlStringLoaded).Replace("&lt;", "<").Replace("&gt;",">").Replace("&quot;", "\"").Replace("&amp;", "&");
-				_loadedCommonXml.LoadXml(temp);
+				_loadedCommonXml.LoadXml((xmlStringLoaded.Length == 0 ? "<save></save>" : xmlStringLoaded).Replace("&lt;", "<").Replace("&gt;",">").Replace("&quot;", "\"").Replace("&amp;", "&"));
 			}
 			return _loadedCommonXml;
 		}
@@ -112,8 +111,7 @@ public class LegoAPI
 			{
 				_loadedGameXml = new XmlDocument();
 				_loadedGameXml.XmlResolver = null;
-				string temp = (xmlStringGameLoaded.Length == 0 ? "<save></save>" : xmlStringGameLoaded).Replace("&lt;", "<").Replace("&gt;",">").Replace("&quot;", "\"").Replace("&amp;", "&");
-				_loadedGameXml.LoadXml(temp);
+				_loadedGameXml.LoadXml((xmlStringGameLoaded.Length == 0 ? "<save></save>" : xmlStringGameLoaded).Replace("&lt;", "<").Replace("&gt;",">").Replace("&quot;", "\"").Replace("&amp;", "&"));
 			}
 			return _loadedGameXml;
 		}
@@ -865,8 +863,6 @@ public class LegoAPI
 		}
 		else
 		{
-			AvatarFacade thisFacade = Facades<AvatarFacade>.Instance;
-			
 			UnityEngine.Debug.Log("--------FRIENDS' DATA-------------");
 			foreach(string friend in Instance.friendsList)
             {
