@@ -283,9 +283,9 @@ public class GamesMaker : MonoBehaviour
 		// Andrea, Mia, Stephanie, then wraps to Olivia.
 		for (int i = 0; i < 5; ++i)
 		{
-			if (GIRL_NAMES[count % 5] == partyGirl)
+			if (GIRL_NAMES[count % GIRL_NAMES.Length] == partyGirl)
 				++count;
-			GetNpc(i + 1).SetAvatar(GIRL_NAMES[count % 5]);
+			GetNpc(i + 1).SetAvatar(GIRL_NAMES[count % GIRL_NAMES.Length]);
 			++count;
 		}
 		if (partyGirl != null)

@@ -44,7 +44,7 @@ public class MathHelper
 
     public static float GetCircleRadius(Vector3 originPosition, Quaternion originRotation, Vector3 destinationPosition)
     {
-        var angle = 2*Mathf.PI/360*(Vector3.Angle(originRotation*Vector3.forward, destinationPosition - originPosition));
+        var angle = Mathf.Deg2Rad*(Vector3.Angle(originRotation*Vector3.forward, destinationPosition - originPosition));
 
         // Computes d / (2 sin θ), with θ the angle between the heading and the destination: the
         // circle that leaves along the heading and passes through the destination. d = 10 at 90°

@@ -205,7 +205,7 @@ public class PlacementScreen : MonoBehaviour
 	#region DropSelectedItem
 	/// <summary>
 	/// Below 1 unit the item snaps down on its own. Above INIT_OFFSET_Y it eases in from hidden.
-	/// Between these, a held mouse button and the vertical axis move it, capped at 5.
+	/// Between these, a held mouse button and the vertical axis move it, capped at INIT_OFFSET_Y.
 	/// </summary>
 	public void DropSelectedItem()
 	{
@@ -225,7 +225,7 @@ public class PlacementScreen : MonoBehaviour
 		    if (Input.GetMouseButton(0))
 		    {
 				offsetY += Input.GetAxisRaw("Vertical")*Time.deltaTime*10;
-				offsetY = Mathf.Min(offsetY, 5.0f);
+				offsetY = Mathf.Min(offsetY, INIT_OFFSET_Y);
 			}
 		}
 		
