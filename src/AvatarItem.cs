@@ -49,13 +49,13 @@ public class AvatarItem : Neuron {
 		avatarName = getName();
 		
 		// Get the skin color
-		Neuron colr = tryGetChild("skin");
-		if (colr is ColorNeuron) {
-			skinColor = (colr as ColorNeuron).color;
+		Neuron skinNode = tryGetChild("skin");
+		if (skinNode is ColorNeuron) {
+			skinColor = (skinNode as ColorNeuron).color;
 		}
 		else {
 			// If skin is not a ColorNeuron itself, it must point to one.
-			skinColor = (colr.NeuronRef as ColorNeuron).color;
+			skinColor = (skinNode.NeuronRef as ColorNeuron).color;
 		}
 		
 		// Get the apparel parts
@@ -101,13 +101,13 @@ public class AvatarItem : Neuron {
 			faceMeshMaterials[i] = mat;
 
 			// Get the face color
-			Neuron colr2 = facenode.tryGetNeuron("color");
-			if (colr2 != null) {
-				if (colr2 is ColorNeuron) {
-					faceColors.Add((colr2 as ColorNeuron).color);
+			Neuron colorNode = facenode.tryGetNeuron("color");
+			if (colorNode != null) {
+				if (colorNode is ColorNeuron) {
+					faceColors.Add((colorNode as ColorNeuron).color);
 				}
 				else {
-					faceColors.Add((colr2.NeuronRef as ColorNeuron).color);
+					faceColors.Add((colorNode.NeuronRef as ColorNeuron).color);
 				}
 			}
 			else {

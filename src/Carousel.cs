@@ -175,7 +175,7 @@ public class Carousel : MonoBehaviour
 	}
 	
 	bool visible { get { return _visible; } set { if ( _visible != value ) { 
-		_visible = value; gameObject.SetActive(_visible); if ( value ) {} } } }
+		_visible = value; gameObject.SetActive(_visible); } } }
 	
 	/// <summary>
 	/// This is the prefab from slotPrefab, not the instance on the wheel.

@@ -173,10 +173,10 @@ public class PlacementScreen : MonoBehaviour
 			helpTransform.localPosition = initHelpPos + Vector3.up * (Mathf.Cos(t * Mathf.PI * 2) * 20);
 			if(Mathf.Abs(targetHelpAlpha - actualHelpAlpha) > 0.01f) 
 			{
-				float t1 =Mathf.Sign(targetHelpAlpha - actualHelpAlpha);
+				float direction =Mathf.Sign(targetHelpAlpha - actualHelpAlpha);
 				// Fading in takes about 1 second and fading out about 0.1 second
 				// (SNAP_TIME_TO_ZERO).
-				actualHelpAlpha +=  t1 * Time.deltaTime / (t1 > 0.0f ? 1.0f : SNAP_TIME_TO_ZERO);
+				actualHelpAlpha +=  direction * Time.deltaTime / (direction > 0.0f ? 1.0f : SNAP_TIME_TO_ZERO);
 			}
 			else if(targetHelpAlpha != actualHelpAlpha)
 			{
